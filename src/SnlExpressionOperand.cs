@@ -32,6 +32,11 @@ namespace Intel.DAL.Common.IState.Snl
             return (BitData)realEval(nav).AsBitData;
         }
 
+        public override string GetStrValue(IStateNav nav)
+        {
+            return realEval(nav).AsString;
+        }
+
         /// <summary>
         /// Gives null when the expression selects no nodes; otherwise the first node selected.
         /// </summary>

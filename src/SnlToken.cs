@@ -1,6 +1,7 @@
 using System;
 using System.Collections.Generic;
 using System.Text;
+using System.Text.RegularExpressions;
 using Intel.DAL.Common.BinaryUtilities;
 
 namespace Intel.DAL.Common.IState.Snl
@@ -264,14 +265,16 @@ namespace Intel.DAL.Common.IState.Snl
                     return new IntegerOperand( left ^ right );
 
                 case ESnlBinaryOperator.BitwiseLeftShift:
-                    // ShiftLeft changes left in place over its full width and that same instance
-                    // is returned, so the shifted value keeps the left operand's bit size.
+                    // ShiftLeft changes a value in place over its full width, so a copy of left at
+                    // the same bit size is shifted: left may be a literal's own value or a node's.
+                    left = new BitData( left.BitSize, 0 ) | left;
                     left.ShiftLeft( 0, left.BitSize, (int)right.ToUInt32() );
                     return new IntegerOperand( left );
 
                 case ESnlBinaryOperator.BitwiseRightShift:
-                    // Shifts in place too; the shift count is right read as uint and then cast to
+                    // Shifts a copy too; the shift count is right read as uint and then cast to
                     // int.
+                    left = new BitData( left.BitSize, 0 ) | left;
                     left.ShiftRight( 0, left.BitSize, (int)right.ToUInt32() );
                     return new IntegerOperand( left );
 
@@ -544,9 +547,9 @@ namespace Intel.DAL.Common.IState.Snl
     {
         public override Nullable<bool> GetBoolValue( IStateNav nav )
         {
-            // This is an ordinary string comparison, not a regular expression match, so only that
-            // exact literal gives false and every other string gives true.
-            return "^false\\b" == strVal ? false : true;
+            // Text that starts with "false", in any case, gives false; every other string gives
+            // true.
+            return !Regex.IsMatch( strVal ?? string.Empty, "^false\\b", RegexOptions.IgnoreCase );
         }
         public override BitData GetIntValue( IStateNav nav )
         {
@@ -587,8 +590,8 @@ namespace Intel.DAL.Common.IState.Snl
             // The result of TryGetTagValue is ignored; a missing tag leaves whatever value it
             // assigned to the out parameter.
             nav.TryGetTagValue( strVal, out tagVal );
-            // The same literal comparison as StringOperand, so only that exact text gives false.
-            return "^false\\b" == tagVal ? false : true;
+            // The same test as StringOperand, so a missing tag (null) gives true.
+            return !Regex.IsMatch( tagVal ?? string.Empty, "^false\\b", RegexOptions.IgnoreCase );
         }
         public override BitData GetIntValue( IStateNav nav )
         {
@@ -675,7 +678,10 @@ namespace Intel.DAL.Common.IState.Snl
             {
                 case ESnlProperyType.Authority:
                 case ESnlProperyType.Class:
+                case ESnlProperyType.Description:
+                case ESnlProperyType.Id:
                 case ESnlProperyType.Name:
+                case ESnlProperyType.Path:
                 case ESnlProperyType.QualifiedName:
                 case ESnlProperyType.Type:
                     return Utils.getProperty(nav, property).AsString;

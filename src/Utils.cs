@@ -501,9 +501,7 @@ namespace Intel.DAL.Common.IState.Snl
                     return new SnlStringResult(nav.Description);
 
                 case ("device"):
-                    // The string form of "device" always returns null; only the enum overload
-                    // looks up the device node.
-                    return null;
+                    return getProperty(nav, ESnlProperyType.DEVICE);
 
                 case ("customid"):
                     return new SnlIntResult(nav.CustomId);
