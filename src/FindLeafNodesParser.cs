@@ -34,12 +34,14 @@ namespace Intel.DAL.Common.IState.Snl
 
         /// <summary>
         /// Differs from the base parse in that no required node name is read; the match string is
-        /// optional and given only through match=.
+        /// optional and given only through match=. The first parameter has no comma before it.
         /// </summary>
         internal override void parseParameters(ParserExpression expr)
         {
             reset();
             Utils.skipOpeningParen(expr);
+            if (!Regex.IsMatch(expr.str, SNL_EXPR.SNL_CLOSING_PAREN))
+                parseOptionalParameter(expr);
             parseOptionalParameters(expr);
         }
 
@@ -65,16 +67,17 @@ namespace Intel.DAL.Common.IState.Snl
                 return false;
             expr.offset += m.Length;
 
-            // The quoted text is taken from the matched prefix, not from what follows it in the
-            // expression.
-            string matchCont = Utils.getQuotedString(m.Value);
+            // The value, None or a quoted string, is read from the expression that follows the
+            // prefix and stepped past.
+            Match noneMatch = Regex.Match(expr.str, SNL_FUNC_PARM.VAL_NONE, RegexOptions.IgnoreCase);
+            string matchCont = noneMatch.Success ? noneMatch.Value : Utils.getQuotedString(expr.str);
+            expr.offset += matchCont.Length;
             if (string.Empty == matchCont)
                 throw new Exception(@"Parsing 'match='; expected None or a quoted string.");
 
-            // A match value of None, quoted or not, leaves nodesToFind unchanged and reports the
-            // parameter as not handled.
-            if (Regex.IsMatch(matchCont, "^(\"\\')?none\\1"))
-                return false;
+            // A match value of None, quoted or not, leaves nodesToFind unchanged.
+            if (noneMatch.Success)
+                return true;
 
             nodesToFind = new NodeInfo(Utils.stripQuotes(matchCont), true);
             return true;

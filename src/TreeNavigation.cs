@@ -422,8 +422,9 @@ namespace Intel.DAL.Common.IState.Snl
         {
             if( expr.str.StartsWith( "_node" ) )
             {
-                this.nodesToFind = new NodeInfo( expr.str, false );
-                expr.offset += this.nodesToFind.offset;
+                // NodeInfo reads the descriptor from "node(", so it is handed the text past the "_".
+                this.nodesToFind = new NodeInfo( expr.str.Substring( "_".Length ), false );
+                expr.offset += "_".Length + this.nodesToFind.offset;
             }
             else
             {
@@ -590,7 +591,9 @@ namespace Intel.DAL.Common.IState.Snl
                 expr.offset += m.Length;
 
                 // NOTE this check "slice = 'none'" must be repeated in IndexList.cs
-                if( !Regex.IsMatch( expr.str, @"^(\""\')?none\1", RegexOptions.IgnoreCase ) )  // who cares about case?
+                Match noneMatch = Regex.Match( expr.str, SNL_FUNC_PARM.VAL_NONE, RegexOptions.IgnoreCase );  // who cares about case?
+                expr.offset += noneMatch.Length;
+                if( !noneMatch.Success )
                 {
                     string quotedStr = Utils.getQuotedString( expr.str );
                     expr.offset += quotedStr.Length;
@@ -622,7 +625,7 @@ namespace Intel.DAL.Common.IState.Snl
 
                 // 'none' is consumed and adds nothing. Any other quoted predicate is parsed and
                 // appended, so repeated where clauses accumulate.
-                Match noneMatch = Regex.Match( expr.str, @"^(\""\')?none\1", RegexOptions.IgnoreCase );
+                Match noneMatch = Regex.Match( expr.str, SNL_FUNC_PARM.VAL_NONE, RegexOptions.IgnoreCase );
                 if( noneMatch.Success )
                 {
                     expr.offset += noneMatch.Length;

@@ -112,18 +112,9 @@ namespace Intel.DAL.Common.IState.Snl
         /// <exception cref="System.Exception">Thrown when no integer representation is found.</exception>
         internal static int parseIntegerValue(ParserExpression expr)
         {
-            // Decimal is tried first; hex and binary literals are reached only because the 0x and
-            // 0y prefixes make the decimal pattern match just "0" and then fail to consume the
-            // rest.
-            Match m = Regex.Match(expr.str, SNL_EXPR.SNL_DEC);
-            if (m.Success)
-            {
-                expr.offset += m.Length;
-                // Convert.ToInt32 throws on overflow for decimal input.
-                return Convert.ToInt32(m.Value, 10);
-            }
-
-            m = Regex.Match(expr.str, SNL_EXPR.SNL_HEX);
+            // Hex and binary are tried before decimal, whose pattern would take just the "0" of a
+            // 0x or 0y prefix; the 0y and 0n prefixes are left out of the conversion.
+            Match m = Regex.Match(expr.str, SNL_EXPR.SNL_HEX);
             if (m.Success)
             {
                 expr.offset += m.Length;
@@ -134,7 +125,15 @@ namespace Intel.DAL.Common.IState.Snl
             if (m.Success)
             {
                 expr.offset += m.Length;
-                return Convert.ToInt32(m.Value, 2);
+                return Convert.ToInt32(m.Value.Substring(2), 2);
+            }
+
+            m = Regex.Match(expr.str, SNL_EXPR.SNL_DEC);
+            if (m.Success)
+            {
+                expr.offset += m.Length;
+                // Convert.ToInt32 throws on overflow for decimal input.
+                return Convert.ToInt32(m.Groups["int"].Value, 10);
             }
 
             throw new Exception(string.Format("Non-integer value '{0}' found; integer was expected.", expr.str));
@@ -367,10 +366,10 @@ namespace Intel.DAL.Common.IState.Snl
             if (m.Success)
             {
                 instance = m.Groups["instance"].Value;
-                // The instance is converted to a canonical unsigned decimal string, so 0x10 and 16
-                // produce the same text. The conversion runs before the wildcard check, so a
-                // wildcard instance has to get through ToU64 first.
-                instance = BinaryUtilities.DalConvert.ToU64(instance).ToString();
+                // An instance without wildcards is converted to a canonical unsigned decimal
+                // string, so 0x10 and 16 produce the same text.
+                if (!Regex.IsMatch(instance, SNL_EXPR.SNL_WILDCARDS))
+                    instance = BinaryUtilities.DalConvert.ToU64(instance).ToString();
                 if (!wildcards && Regex.IsMatch(instance, SNL_EXPR.SNL_WILDCARDS))
                 {
                     throw new Exception(string.Format("The instance, '{0}', contains a wildcard; wildcards are not legal outside of "
