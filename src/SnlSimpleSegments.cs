@@ -433,8 +433,9 @@ namespace Intel.DAL.Common.IState.Snl
                 }// switch the sub query
 
                 // righteously marks the left edge of the consumed tail, so later segments and
-                // Navigation stop before it.
+                // Navigation stop before it; result ends the next segment's name there too.
                 righteously = j;
+                result = j - 1;
 
             } // for( j = r
 
