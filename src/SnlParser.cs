@@ -306,9 +306,9 @@ namespace Intel.DAL.Common.IState.Snl
                     else
                     {
                         NodeInfo info = new NodeInfo(expr.str, false);
-                        // A bare name is a single-node lookup, searched downward from every
-                        // selected node.
-                        info.SingleNode = true;
+                        // A bare name is searched downward from every selected node; it
+                        // selects one node only for SelectSingleNode.
+                        info.SingleNode = singleNode;
                         expr.offset += info.offset;
                         selectNodes(info);
                     }

@@ -19,7 +19,8 @@ namespace Snl.Tests
             SnlParser parser = new SnlParser();
             Assert.Equal( "system[0].cpu[1].reg[2].hi[0]", parser.SelectSingleNode( TestTree.Root(), "cpu[1].reg[2].hi" ).Path );
             Assert.Equal( new[] { "system[0].cpu[1].reg[1]", "system[0].cpu[1].reg[2]" }, paths( parser.Select( TestTree.Root(), "cpu[1].reg['1:2']" ) ) );
-            Assert.Equal( "system[0].cpu[0]", parser.Evaluate( TestTree.Root(), "cpu" ).AsNav.Path );
+            Assert.Equal( new[] { "system[0].cpu[0]", "system[0].cpu[1]" }, paths( parser.Evaluate( TestTree.Root(), "cpu" ).AsCollNav ) );
+            Assert.Equal( "system[0].cpu[0]", parser.SelectSingleNode( TestTree.Root(), "cpu" ).Path );
             Assert.Equal( "system[0].cpu[1].reg[3]", parser.SelectSingleNode( TestTree.Root(), "cpu[0x1].reg[3]" ).Path );
         }
 
