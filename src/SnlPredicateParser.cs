@@ -237,13 +237,13 @@ namespace Intel.DAL.Common.IState.Snl
 
             if (null != op)
             {
-                // Every pending unary or binary operator is popped before the new one is pushed,
-                // whatever its kind. All operators therefore share one precedence and group left
-                // to right. For example "1 + 2 * 3" comes out as 1 2 + 3 *, so the parentheses set
-                // the order.
-                while ((0 < this.stack.Count) &&
+                // A unary operator is a prefix and pops nothing. A binary operator pops the pending
+                // unary operators and the binary ones that bind at least as tightly, so "1 + 2 * 3"
+                // comes out as 1 2 3 * + and operators of one precedence group left to right.
+                while ((ESnlTokenType.Binary == op.tokenType) && (0 < this.stack.Count) &&
                     ((ESnlTokenType.Unary == this.stack.Peek().tokenType) ||
-                    (this.stack.Peek().tokenType == ESnlTokenType.Binary)))
+                    ((this.stack.Peek().tokenType == ESnlTokenType.Binary) &&
+                    (((BinaryOperator)this.stack.Peek()).Precedence >= ((BinaryOperator)op).Precedence))))
                 {
                     this.output.Add(this.stack.Pop());
                 }

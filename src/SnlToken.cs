@@ -186,6 +186,38 @@ namespace Intel.DAL.Common.IState.Snl
         }
 
         /// <summary>
+        /// How tightly the operator binds, in the order the predicate parser lists its operators:
+        /// ^ first, then * / %, + -, << >>, &, |, < <= > >=, == !=, && and || last.
+        /// </summary>
+        internal int Precedence
+        {
+            get
+            {
+                switch ( Value )
+                {
+                    case ESnlBinaryOperator.BitwiseXor: return 9;
+                    case ESnlBinaryOperator.Multiply:
+                    case ESnlBinaryOperator.Divide:
+                    case ESnlBinaryOperator.Remainder: return 8;
+                    case ESnlBinaryOperator.Add:
+                    case ESnlBinaryOperator.Subtract: return 7;
+                    case ESnlBinaryOperator.BitwiseLeftShift:
+                    case ESnlBinaryOperator.BitwiseRightShift: return 6;
+                    case ESnlBinaryOperator.BitwiseAnd: return 5;
+                    case ESnlBinaryOperator.BitwiseOr: return 4;
+                    case ESnlBinaryOperator.Greater:
+                    case ESnlBinaryOperator.Less:
+                    case ESnlBinaryOperator.GreaterEqual:
+                    case ESnlBinaryOperator.LessEqual: return 3;
+                    case ESnlBinaryOperator.Equal:
+                    case ESnlBinaryOperator.NotEqual: return 2;
+                    case ESnlBinaryOperator.And: return 1;
+                    default: return 0;
+                }
+            }
+        }
+
+        /// <summary>
         /// Null rule: Equal and NotEqual compare the boxed values by reference, so two nulls are
         /// equal and null never equals a non-null value; every other operator yields NullOperand.
         /// </summary>

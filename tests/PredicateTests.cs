@@ -18,10 +18,13 @@ namespace Snl.Tests
         }
 
         [Fact]
-        public void OperatorsShareOnePrecedenceAndGroupLeftToRight()
+        public void OperatorsBindByPrecedenceAndGroupLeftToRight()
         {
-            Assert.Equal( 9u, SnlParser.DoMath( reg1, "1 + 2 * 3" ).ToUInt32() );
-            Assert.Equal( 7u, SnlParser.DoMath( reg1, "1 + (2 * 3)" ).ToUInt32() );
+            Assert.Equal( 7u, SnlParser.DoMath( reg1, "1 + 2 * 3" ).ToUInt32() );
+            Assert.Equal( 9u, SnlParser.DoMath( reg1, "(1 + 2) * 3" ).ToUInt32() );
+            Assert.Equal( 3u, SnlParser.DoMath( reg1, "10 - 4 - 3" ).ToUInt32() );
+            Assert.True( SnlParser.TestPredicate( reg1, "_instance > 0 && _value & 0xF0 == 0x30 || false" ) );
+            Assert.True( SnlParser.TestPredicate( reg1, "_instance == 1 && !_isleaf" ) );
         }
 
         [Fact]
@@ -73,7 +76,7 @@ namespace Snl.Tests
             Assert.Equal( 4u, SnlParser.DoMath( reg1, "0x10 >> 2" ).ToUInt32() );
             Assert.Equal( 0xF0u, SnlParser.DoMath( reg1, "~0x0F" ).ToUInt32() );
             Assert.Equal( 300u, SnlParser.DoMath( reg1, "200+100" ).ToUInt32() );
-            Assert.Equal( 5u, SnlParser.DoMath( reg1, "(7 % 4) - 1 ^ (1 << 2) / 4 | 5" ).ToUInt32() );
+            Assert.Equal( 7u, SnlParser.DoMath( reg1, "(7 % 4) - 1 ^ (1 << 2) / 4 | 5" ).ToUInt32() );
             Assert.Equal( 0x32u, SnlParser.DoMath( reg1, "_value + hi._value - 2" ).ToUInt32() );
         }
     }
