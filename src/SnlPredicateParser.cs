@@ -655,7 +655,7 @@ namespace Intel.DAL.Common.IState.Snl
 
                         if (match.Success)
                         {
-                            this.offset += match.Length;
+                            this.offset += match.Index + match.Length;
                             return new BitsOperand(new IndexListStandard(Utils.stripQuotes(match.ToString()), EIndexListFactorySide.MSB));
                         }
                     }
@@ -667,7 +667,7 @@ namespace Intel.DAL.Common.IState.Snl
 
                         if (match.Success)
                         {
-                            this.offset += match.Length;
+                            this.offset += match.Index + match.Length;
                             string[] parms = match.Groups["params"].ToString().Split(new char[] { ',' });
                             // Only one or two comma-separated arguments are accepted; any other
                             // count raises the exception below.
@@ -729,7 +729,7 @@ namespace Intel.DAL.Common.IState.Snl
                         break;
                     }
 
-                    this.offset += hastagParamMatch.Length;
+                    this.offset += hastagParamMatch.Index + hastagParamMatch.Length;
 
                     // Quotes are stripped twice: once for the outer parentheses text and again for
                     // a quoted tag name inside.
@@ -752,7 +752,7 @@ namespace Intel.DAL.Common.IState.Snl
                         break;
                     }
 
-                    this.offset += gettagvalParamMatch.Length;
+                    this.offset += gettagvalParamMatch.Index + gettagvalParamMatch.Length;
 
                     return new GetTagValOperand(Utils.stripQuotes(Utils.stripQuotes(gettagvalParamMatch.ToString())));
 

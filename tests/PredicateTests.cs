@@ -51,6 +51,7 @@ namespace Snl.Tests
             Assert.True( SnlParser.TestPredicate( reg1, "!_gettagval('enabled')" ) );
             Assert.True( SnlParser.TestPredicate( TestTree.Node( "cpu[0].reg[2]" ), "_gettagval('enabled')" ) );
             Assert.True( SnlParser.TestPredicate( reg1, "_bitmatch('0x31') && _bitmatch('0xF0','0x30')" ) );
+            Assert.True( SnlParser.TestPredicate( reg1, "_hastag ('enabled') && !_gettagval ('enabled') && _bits ('3:0') == 1 && _bitmatch ('0x31')" ) );
         }
 
         [Fact]
