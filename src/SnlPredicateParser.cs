@@ -25,6 +25,12 @@ namespace Intel.DAL.Common.IState.Snl
         private const string PREFIX_SNLEXPR = "_";
 
         /// <summary>
+        /// A function's parenthesised arguments, up to the parenthesis that closes the first one, so
+        /// that nested parentheses stay inside them.
+        /// </summary>
+        private const string ARGUMENTS = @"\((?>[^()]+|\((?<open>)|\)(?<-open>))*(?(open)(?!))\)";
+
+        /// <summary>
         /// SnlToken used to represent left paren grouping on the stack.
         /// </summary>
         private static StringOperand leftParenToken;
@@ -579,15 +585,15 @@ namespace Intel.DAL.Common.IState.Snl
                 // the "up" test and falls through to its own branch.
                 if (this.tokenIsMatch("^down\\b"))
                 {
-                    return buildSnlFunctionToken(startOffset, PREFIX_SNLEXPR + "findfirstdown\\s*\\(.*?\\)", ESnlContext.Node);
+                    return buildSnlFunctionToken(startOffset, PREFIX_SNLEXPR + "findfirstdown\\s*" + ARGUMENTS, ESnlContext.Node);
                 }
                 else if (this.tokenIsMatch("^up\\b"))
                 {
-                    return buildSnlFunctionToken(startOffset, PREFIX_SNLEXPR + "findfirstup\\s*\\(.*?\\)", ESnlContext.Node);
+                    return buildSnlFunctionToken(startOffset, PREFIX_SNLEXPR + "findfirstup\\s*" + ARGUMENTS, ESnlContext.Node);
                 }
                 else if (this.tokenIsMatch("^updown\\b"))
                 {
-                    return buildSnlFunctionToken(startOffset, PREFIX_SNLEXPR + "findfirstupdown\\s*\\(.*?\\)", ESnlContext.Node);
+                    return buildSnlFunctionToken(startOffset, PREFIX_SNLEXPR + "findfirstupdown\\s*" + ARGUMENTS, ESnlContext.Node);
                 }
             }
             
@@ -599,33 +605,33 @@ namespace Intel.DAL.Common.IState.Snl
 
                 if (this.tokenIsMatch("^down\\b"))
                 {
-                    return buildSnlFunctionToken(startOffset, PREFIX_SNLEXPR + "findalldown\\s*\\(.*?\\)", ESnlContext.Node);
+                    return buildSnlFunctionToken(startOffset, PREFIX_SNLEXPR + "findalldown\\s*" + ARGUMENTS, ESnlContext.Node);
                 }
                 else if (this.tokenIsMatch("^up\\b"))
                 {
-                    return buildSnlFunctionToken(startOffset, PREFIX_SNLEXPR + "findallup\\s*\\(.*?\\)", ESnlContext.Node);
+                    return buildSnlFunctionToken(startOffset, PREFIX_SNLEXPR + "findallup\\s*" + ARGUMENTS, ESnlContext.Node);
                 }
                 else if (this.tokenIsMatch("^updown\\b"))
                 {
-                    return buildSnlFunctionToken(startOffset, PREFIX_SNLEXPR + "findallupdown\\s*\\(.*?\\)", ESnlContext.Node);
+                    return buildSnlFunctionToken(startOffset, PREFIX_SNLEXPR + "findallupdown\\s*" + ARGUMENTS, ESnlContext.Node);
                 }
             }
 
             if (this.tokenIsMatch("^down\\b"))
             {
-                return buildSnlFunctionToken(startOffset, PREFIX_SNLEXPR + "finddown\\s*\\(.*?\\)", ESnlContext.Node);
+                return buildSnlFunctionToken(startOffset, PREFIX_SNLEXPR + "finddown\\s*" + ARGUMENTS, ESnlContext.Node);
             }
             else if (this.tokenIsMatch("^up\\b"))
             {
-                return buildSnlFunctionToken(startOffset, PREFIX_SNLEXPR + "findup\\s*\\(.*?\\)", ESnlContext.Node);
+                return buildSnlFunctionToken(startOffset, PREFIX_SNLEXPR + "findup\\s*" + ARGUMENTS, ESnlContext.Node);
             }
             else if (this.tokenIsMatch("^updown\\b"))
             {
-                return buildSnlFunctionToken(startOffset, PREFIX_SNLEXPR + "findupdown\\s*\\(.*?\\)", ESnlContext.Node);
+                return buildSnlFunctionToken(startOffset, PREFIX_SNLEXPR + "findupdown\\s*" + ARGUMENTS, ESnlContext.Node);
             }
             else if (this.tokenIsMatch("^leafnodes\\b"))
             {
-                return buildSnlFunctionToken(startOffset, PREFIX_SNLEXPR + "findleafnodes\\s*\\(.*?\\)", ESnlContext.Node);
+                return buildSnlFunctionToken(startOffset, PREFIX_SNLEXPR + "findleafnodes\\s*" + ARGUMENTS, ESnlContext.Node);
             }
 
             return null;
@@ -813,7 +819,7 @@ namespace Intel.DAL.Common.IState.Snl
                 case 'w':
                     if (this.tokenIsMatch(@"^where\s*\("))
                     {
-                        SnlToken whereFunc = this.buildSnlFunctionToken(startOffset, PREFIX_SNLEXPR + @"where\s*\(.*?\)", ESnlContext.Node);
+                        SnlToken whereFunc = this.buildSnlFunctionToken(startOffset, PREFIX_SNLEXPR + @"where\s*" + ARGUMENTS, ESnlContext.Node);
 
                         if (null != whereFunc)
                         {

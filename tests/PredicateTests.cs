@@ -55,6 +55,14 @@ namespace Snl.Tests
         }
 
         [Fact]
+        public void FunctionOperandsKeepNestedParentheses()
+        {
+            Assert.True( SnlParser.TestPredicate( reg1, "_where('(_instance == 1) && (_value == 0x31)')" ) );
+            Assert.False( SnlParser.TestPredicate( reg1, "_where('(_instance == 2) && (_value == 0x31)')" ) );
+            Assert.True( SnlParser.TestPredicate( TestTree.Node( "cpu[0]" ), "_findalldown('reg', where='(_instance == 1)') && true" ) );
+        }
+
+        [Fact]
         public void NullPropagatesAsNoValue()
         {
             Assert.Null( SnlParser.TestNullablePredicate( reg1, "_null" ) );
