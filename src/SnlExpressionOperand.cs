@@ -103,12 +103,12 @@ namespace Intel.DAL.Common.IState.Snl
         }
 
         /// <summary>
-        /// A null nav yields a null result, so the Get*Value accessors dereference null when no nav
-        /// is given.
+        /// A null nav yields a null result, so the Get*Value accessors give null when no nav is
+        /// given.
         /// </summary>
         private ISnlResult realEval(IStateNav nav)
         {
-            return (null != nav ? parser.Evaluate(nav, snlExpr) : null);
+            return (null != nav ? parser.Evaluate(nav, snlExpr) : new SnlNullResult());
         }
         #endregion
     }

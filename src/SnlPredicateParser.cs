@@ -285,9 +285,8 @@ namespace Intel.DAL.Common.IState.Snl
         /// <returns>True if there is a match, otherwise false.</returns>
         private bool tokenIsMatch(string expr, RegexOptions opts)
         {
-            // Multiline makes "^" also match after a newline inside the remaining text, not only
-            // at the current offset.
-            Match operandMatch = Regex.Match(this.snlSubStr, expr, opts | RegexOptions.Multiline);
+            // Without Multiline, "^" matches only at the current offset.
+            Match operandMatch = Regex.Match(this.snlSubStr, expr, opts);
 
             if (operandMatch.Success)
             {

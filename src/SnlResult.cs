@@ -121,6 +121,11 @@ namespace Intel.DAL.Common.IState.Snl
             get { return new List<bool>(); }
         }
 
+        public override List<int> AsCollInt
+        {
+            get { return new List<int>(); }
+        }
+
         public override List<IStateNav> AsCollNav
         {
             get { return new List<IStateNav>(); }
@@ -202,7 +207,7 @@ namespace Intel.DAL.Common.IState.Snl
             {
                 // Negative values become their 32-bit two's-complement form. For example -1 gives
                 // 0xFFFFFFFF.
-                uint posVal = (uint)Math.Abs(this.val);
+                uint posVal = (uint)Math.Abs((long)this.val);
 
                 if (this.val < 0)
                 {
@@ -351,9 +356,7 @@ namespace Intel.DAL.Common.IState.Snl
         {
             get 
             { 
-                // There is no null check here, unlike the other conversions, so a null node makes
-                // this throw.
-                return this.val.Id;
+                return (null == this.val) ? string.Empty : this.val.Id;
             }
         }
     }

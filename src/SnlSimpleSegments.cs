@@ -107,11 +107,11 @@ namespace Intel.DAL.Common.IState.Snl
         }
 
         /// <summary>
-        /// The hash is the reference hash, not one built from the fields Equals compares.
+        /// The hash is built from the fields Equals compares.
         /// </summary>
         public override int GetHashCode()
         {
-            return base.GetHashCode ();
+            return HashCode.Combine( Size, OffsetInt64, OffsetInt32, AddressString );
         }
         public override string ToString()
         {

@@ -585,7 +585,7 @@ namespace Intel.DAL.Common.IState.Snl
 
         internal bool getSlice( ParserExpression expr )
         {
-            Match m = Regex.Match( expr.str, @"(\s*slice\s*=\s*)" );
+            Match m = Regex.Match( expr.str, @"^\s*slice\s*=\s*" );
             if( m.Success )
             {
                 expr.offset += m.Length;
