@@ -18,8 +18,7 @@ namespace Intel.DAL.Common.IState.Snl
     }
 
     /// <summary>
-    /// The predicate parser pops pending operators as Unary and Binary, and its "(" marker is a
-    /// string operand that it looks for as LeftParen.
+    /// The predicate parser's "(" marker is a string operand, so it looks for it as StringOp.
     /// </summary>
     public enum ESnlTokenType
     {
@@ -35,14 +34,11 @@ namespace Intel.DAL.Common.IState.Snl
         BooleanFn,
         IntegerFn,
         Literal,
-        EXPRESSION_OPERAND,
-        Unary = UnaryOp,
-        Binary = BinaryOp,
-        LeftParen = StringOp
+        EXPRESSION_OPERAND
     }
 
     /// <summary>
-    /// The evaluator's five contexts, and the names the predicate parser gives them.
+    /// The evaluator's five contexts (Bool to NodeColl), and the other contexts operands carry.
     /// </summary>
     public enum ESnlContext
     {
@@ -54,11 +50,7 @@ namespace Intel.DAL.Common.IState.Snl
         NodeColl,
         ERROR,
         ITERATION,
-        Database,
-        All = Bool,
-        Device = Integer,
-        Value = String,
-        DeviceNode = Node
+        Database
     }
 
     public enum ESnlBinaryOperator
@@ -81,76 +73,40 @@ namespace Intel.DAL.Common.IState.Snl
         Remainder,
         And,
         Or,
-        MATCH_WILD,
-        EqualTo = Equal,
-        NotEqualTo = NotEqual,
-        GreaterThan = Greater,
-        LessThan = Less,
-        GreaterThanOrEqual = GreaterEqual,
-        LessThanOrEqual = LessEqual,
-        BitWiseAnd = BitwiseAnd,
-        BitWiseOr = BitwiseOr,
-        Xor = BitwiseXor,
-        LeftShift = BitwiseLeftShift,
-        RightShift = BitwiseRightShift,
-        Addition = Add,
-        Subtraction = Subtract,
-        Multiplication = Multiply,
-        Division = Divide,
-        Modulus = Remainder,
-        LogicalAnd = And,
-        LogicalOr = Or
+        MATCH_WILD
     }
 
     public enum ESnlUnaryOperator
     {
         Not,
         BitwiseComplement,
-        Negation,
-        LogicalNot = Not,
-        BitWiseNot = BitwiseComplement
+        Negation
     }
 
     /// <summary>
-    /// The predicate parser's names and Utils.getProperty's names stand for one property each;
-    /// String is the node's value read as text.
+    /// The node properties a predicate reads; String is the node's value read as text.
     /// </summary>
     public enum ESnlProperyType
     {
-        DESC,
-        DEVICE,
-        CUST_ID,
-        ID,
-        INST,
-        IS_DEV,
-        IS_LEAF,
-        IS_ROOT,
-        MAP,
-        NAME,
-        OFF,
-        PATH,
-        SIZE,
-        TAGS,
-        VALUE,
-        Ascii,
+        Description,
+        Device,
+        CustomId,
+        Id,
+        Instance,
+        IsDeviceNode,
+        IsLeaf,
+        IsRoot,
+        Map,
+        Name,
+        Offset,
+        Path,
+        Size,
+        Tags,
+        Value,
+        String,
         Authority,
         Class,
         QualifiedName,
-        Type,
-        Description = DESC,
-        Device = DEVICE,
-        CustomId = CUST_ID,
-        Id = ID,
-        Instance = INST,
-        IsDeviceNode = IS_DEV,
-        IsLeaf = IS_LEAF,
-        Map = MAP,
-        MapInParent = MAP,
-        Name = NAME,
-        Offset = OFF,
-        Path = PATH,
-        Size = SIZE,
-        Tags = TAGS,
-        String = Ascii
+        Type
     }
 }

@@ -146,7 +146,7 @@ namespace Intel.DAL.Common.IState.Snl
                 while (0 < this.stack.Count)
                 {
                     // A "(" still on the stack after all input is read means it was never closed.
-                    if (ESnlTokenType.LeftParen == this.stack.Peek().tokenType)
+                    if (ESnlTokenType.StringOp == this.stack.Peek().tokenType)
                     {
                         throw new Exception("Mismatched parentheses encountered while parsing predicate.");
                     }
@@ -214,7 +214,7 @@ namespace Intel.DAL.Common.IState.Snl
                 ++this.offset;
 
                 // Pop operators until left paren
-                while ((0 == this.stack.Count) || (ESnlTokenType.LeftParen != this.stack.Peek().tokenType))
+                while ((0 == this.stack.Count) || (ESnlTokenType.StringOp != this.stack.Peek().tokenType))
                 {
                     if (0 == this.stack.Count)
                     {
@@ -246,9 +246,9 @@ namespace Intel.DAL.Common.IState.Snl
                 // A unary operator is a prefix and pops nothing. A binary operator pops the pending
                 // unary operators and the binary ones that bind at least as tightly, so "1 + 2 * 3"
                 // comes out as 1 2 3 * + and operators of one precedence group left to right.
-                while ((ESnlTokenType.Binary == op.tokenType) && (0 < this.stack.Count) &&
-                    ((ESnlTokenType.Unary == this.stack.Peek().tokenType) ||
-                    ((this.stack.Peek().tokenType == ESnlTokenType.Binary) &&
+                while ((ESnlTokenType.BinaryOp == op.tokenType) && (0 < this.stack.Count) &&
+                    ((ESnlTokenType.UnaryOp == this.stack.Peek().tokenType) ||
+                    ((this.stack.Peek().tokenType == ESnlTokenType.BinaryOp) &&
                     (((BinaryOperator)this.stack.Peek()).Precedence >= ((BinaryOperator)op).Precedence))))
                 {
                     this.output.Add(this.stack.Pop());
@@ -319,7 +319,7 @@ namespace Intel.DAL.Common.IState.Snl
                 case 'c':
                     if (this.tokenIsMatch("^customid\\b"))
                     {
-                        return new PropertyOperand(ESnlProperyType.CustomId, ESnlContext.Device);
+                        return new PropertyOperand(ESnlProperyType.CustomId, ESnlContext.Integer);
                     }
                     break;
 
@@ -327,12 +327,12 @@ namespace Intel.DAL.Common.IState.Snl
                 case 'd':
                     if (this.tokenIsMatch("^description\\b"))
                     {
-                        return new PropertyOperand(ESnlProperyType.Description, ESnlContext.Value);
+                        return new PropertyOperand(ESnlProperyType.Description, ESnlContext.String);
                     }
 
                     if (this.tokenIsMatch("^device\\b"))
                     {
-                        return new PropertyOperand(ESnlProperyType.Device, ESnlContext.DeviceNode);
+                        return new PropertyOperand(ESnlProperyType.Device, ESnlContext.Node);
                     }
                     break;
 
@@ -340,22 +340,22 @@ namespace Intel.DAL.Common.IState.Snl
                 case 'i':
                     if (this.tokenIsMatch("^id\\b"))
                     {
-                        return new PropertyOperand(ESnlProperyType.Id, ESnlContext.Value);
+                        return new PropertyOperand(ESnlProperyType.Id, ESnlContext.String);
                     }
 
                     if (this.tokenIsMatch("^instance\\b"))
                     {
-                        return new PropertyOperand(ESnlProperyType.Instance, ESnlContext.Device);
+                        return new PropertyOperand(ESnlProperyType.Instance, ESnlContext.Integer);
                     }
 
                     if (this.tokenIsMatch("^isdevicenode\\b"))
                     {
-                        return new PropertyOperand(ESnlProperyType.IsDeviceNode, ESnlContext.All);
+                        return new PropertyOperand(ESnlProperyType.IsDeviceNode, ESnlContext.Bool);
                     }
 
                     if (this.tokenIsMatch("^isleaf\\b"))
                     {
-                        return new PropertyOperand(ESnlProperyType.IsLeaf, ESnlContext.All);
+                        return new PropertyOperand(ESnlProperyType.IsLeaf, ESnlContext.Bool);
                     }
                     break;
 
@@ -363,7 +363,7 @@ namespace Intel.DAL.Common.IState.Snl
                 case 'm':
                     if (this.tokenIsMatch("^map\\b"))
                     {
-                        return new PropertyOperand(ESnlProperyType.Map, ESnlContext.Value);
+                        return new PropertyOperand(ESnlProperyType.Map, ESnlContext.String);
                     }
                     break;
 
@@ -371,7 +371,7 @@ namespace Intel.DAL.Common.IState.Snl
                 case 'n':
                     if (this.tokenIsMatch("^name\\b"))
                     {
-                        return new PropertyOperand(ESnlProperyType.Name, ESnlContext.Value);
+                        return new PropertyOperand(ESnlProperyType.Name, ESnlContext.String);
                     }
                     break;
 
@@ -379,7 +379,7 @@ namespace Intel.DAL.Common.IState.Snl
                 case 'o':
                     if (this.tokenIsMatch("^offset\\b"))
                     {
-                        return new PropertyOperand(ESnlProperyType.Offset, ESnlContext.Device);
+                        return new PropertyOperand(ESnlProperyType.Offset, ESnlContext.Integer);
                     }
                     break;
 
@@ -387,7 +387,7 @@ namespace Intel.DAL.Common.IState.Snl
                 case 'p':
                     if (this.tokenIsMatch("^path\\b"))
                     {
-                        return new PropertyOperand(ESnlProperyType.Path, ESnlContext.Value);
+                        return new PropertyOperand(ESnlProperyType.Path, ESnlContext.String);
                     }
                     break;
 
@@ -395,12 +395,12 @@ namespace Intel.DAL.Common.IState.Snl
                 case 's':
                     if (this.tokenIsMatch("^size\\b"))
                     {
-                        return new PropertyOperand(ESnlProperyType.Size, ESnlContext.Device);
+                        return new PropertyOperand(ESnlProperyType.Size, ESnlContext.Integer);
                     }
 
                     if (this.tokenIsMatch("^string\\b"))
                     {
-                        return new PropertyOperand(ESnlProperyType.String, ESnlContext.Value);
+                        return new PropertyOperand(ESnlProperyType.String, ESnlContext.String);
                     }
                     break;
 
@@ -713,7 +713,7 @@ namespace Intel.DAL.Common.IState.Snl
                 case 'd':
                     if (this.tokenIsMatch("^deviceroot\\b"))
                     {
-                        return new SnlExpressionOperand(PREFIX_SNLEXPR + "deviceroot", ESnlContext.DeviceNode);
+                        return new SnlExpressionOperand(PREFIX_SNLEXPR + "deviceroot", ESnlContext.Node);
                     }
                     break;
 
@@ -800,7 +800,7 @@ namespace Intel.DAL.Common.IState.Snl
                 case 'p':
                     if (this.tokenIsMatch("^parent\\b"))
                     {
-                        return new SnlExpressionOperand(PREFIX_SNLEXPR + "parent", ESnlContext.DeviceNode);
+                        return new SnlExpressionOperand(PREFIX_SNLEXPR + "parent", ESnlContext.Node);
                     }
 
                     break;
@@ -809,7 +809,7 @@ namespace Intel.DAL.Common.IState.Snl
                 case 's':
                     if (this.tokenIsMatch("^superroot\\b"))
                     {
-                        return new SnlExpressionOperand(PREFIX_SNLEXPR + "superroot", ESnlContext.DeviceNode);
+                        return new SnlExpressionOperand(PREFIX_SNLEXPR + "superroot", ESnlContext.Node);
                     }
 
                     break;
@@ -904,13 +904,13 @@ namespace Intel.DAL.Common.IState.Snl
             if ('&' == this.snlString[this.offset])
             {
                 ++this.offset;
-                contexts.Add(ESnlContext.All);
-                op = new BinaryOperator("&&", ESnlBinaryOperator.LogicalAnd, contexts);
+                contexts.Add(ESnlContext.Bool);
+                op = new BinaryOperator("&&", ESnlBinaryOperator.And, contexts);
             }
             else
             {
-                contexts.Add(ESnlContext.Device);
-                op = new BinaryOperator("&", ESnlBinaryOperator.BitWiseAnd, contexts);
+                contexts.Add(ESnlContext.Integer);
+                op = new BinaryOperator("&", ESnlBinaryOperator.BitwiseAnd, contexts);
             }
 
             return op;
@@ -929,13 +929,13 @@ namespace Intel.DAL.Common.IState.Snl
             if ('|' == this.snlString[this.offset])
             {
                 ++this.offset;
-                contexts.Add(ESnlContext.All);
-                op = new BinaryOperator("||", ESnlBinaryOperator.LogicalOr, contexts);
+                contexts.Add(ESnlContext.Bool);
+                op = new BinaryOperator("||", ESnlBinaryOperator.Or, contexts);
             }
             else
             {
-                contexts.Add(ESnlContext.Device);
-                op = new BinaryOperator("|", ESnlBinaryOperator.BitWiseOr, contexts);
+                contexts.Add(ESnlContext.Integer);
+                op = new BinaryOperator("|", ESnlBinaryOperator.BitwiseOr, contexts);
             }
 
             return op;
@@ -954,12 +954,12 @@ namespace Intel.DAL.Common.IState.Snl
             if ('=' == this.snlString[this.offset])
             {
                 ++this.offset;
-                op = new BinaryOperator(@"!=", ESnlBinaryOperator.NotEqualTo);
+                op = new BinaryOperator(@"!=", ESnlBinaryOperator.NotEqual);
             }
             else
             {
-                List<ESnlContext> contexts = new List<ESnlContext>() { ESnlContext.All };
-                op = new UnaryOperator(@"!", ESnlUnaryOperator.LogicalNot, contexts);
+                List<ESnlContext> contexts = new List<ESnlContext>() { ESnlContext.Bool };
+                op = new UnaryOperator(@"!", ESnlUnaryOperator.Not, contexts);
             }
 
             return op;
@@ -977,7 +977,7 @@ namespace Intel.DAL.Common.IState.Snl
             if ('=' == this.snlString[this.offset])
             {
                 ++this.offset;
-                op = new BinaryOperator(@"==", ESnlBinaryOperator.EqualTo);
+                op = new BinaryOperator(@"==", ESnlBinaryOperator.Equal);
             }
             else
             {
@@ -993,7 +993,7 @@ namespace Intel.DAL.Common.IState.Snl
         /// <returns>The operator token.</returns>
         private SnlToken buildGreaterToken()
         {
-            List<ESnlContext> contexts = new List<ESnlContext>() { ESnlContext.Device };
+            List<ESnlContext> contexts = new List<ESnlContext>() { ESnlContext.Integer };
             SnlToken op;
 
             // ">=" and ">>" are checked before plain ">". ">>=" therefore reads as ">>" followed
@@ -1001,16 +1001,16 @@ namespace Intel.DAL.Common.IState.Snl
             if ('=' == this.snlString[this.offset])
             {
                 ++this.offset;
-                op = new BinaryOperator(@">=", ESnlBinaryOperator.GreaterThanOrEqual, contexts);
+                op = new BinaryOperator(@">=", ESnlBinaryOperator.GreaterEqual, contexts);
             }
             else if ('>' == this.snlString[this.offset])
             {
                 ++this.offset;
-                op = new BinaryOperator(@">>", ESnlBinaryOperator.RightShift, contexts);
+                op = new BinaryOperator(@">>", ESnlBinaryOperator.BitwiseRightShift, contexts);
             }
             else
             {
-                op = new BinaryOperator(@">", ESnlBinaryOperator.GreaterThan, contexts);
+                op = new BinaryOperator(@">", ESnlBinaryOperator.Greater, contexts);
             }
 
             return op;
@@ -1022,23 +1022,23 @@ namespace Intel.DAL.Common.IState.Snl
         /// <returns>The operator token.</returns>
         private SnlToken buildLesserToken()
         {
-            List<ESnlContext> contexts = new List<ESnlContext>() { ESnlContext.Device };
+            List<ESnlContext> contexts = new List<ESnlContext>() { ESnlContext.Integer };
             SnlToken op;
 
             // Same order as buildGreaterToken: "<=" and "<<" are checked before plain "<".
             if ('=' == this.snlString[this.offset])
             {
                 ++this.offset;
-                op = new BinaryOperator(@"<=", ESnlBinaryOperator.LessThanOrEqual, contexts);
+                op = new BinaryOperator(@"<=", ESnlBinaryOperator.LessEqual, contexts);
             }
             else if ('<' == this.snlString[this.offset])
             {
                 ++this.offset;
-                op = new BinaryOperator(@"<<", ESnlBinaryOperator.LeftShift, contexts);
+                op = new BinaryOperator(@"<<", ESnlBinaryOperator.BitwiseLeftShift, contexts);
             }
             else
             {
-                op = new BinaryOperator(@"<", ESnlBinaryOperator.LessThan, contexts);
+                op = new BinaryOperator(@"<", ESnlBinaryOperator.Less, contexts);
             }
 
             return op;
@@ -1088,47 +1088,47 @@ namespace Intel.DAL.Common.IState.Snl
 
                     case '^':
                         contexts.Clear();
-                        contexts.Add(ESnlContext.Device);
-                        op = new BinaryOperator(@"^", ESnlBinaryOperator.Xor, contexts);
+                        contexts.Add(ESnlContext.Integer);
+                        op = new BinaryOperator(@"^", ESnlBinaryOperator.BitwiseXor, contexts);
                         break;
 
                     case '~':
                         contexts.Clear();
-                        contexts.Add(ESnlContext.Device);
-                        op = new UnaryOperator(@"~", ESnlUnaryOperator.BitWiseNot, contexts);
+                        contexts.Add(ESnlContext.Integer);
+                        op = new UnaryOperator(@"~", ESnlUnaryOperator.BitwiseComplement, contexts);
                         break;
 
                     // Only addition also allows the Value context, while every other arithmetic
                     // operator is limited to Device.
                     case '+':
                         contexts.Clear();
-                        contexts.Add(ESnlContext.Device);
-                        contexts.Add(ESnlContext.Value);
-                        op = new BinaryOperator(@"+", ESnlBinaryOperator.Addition, contexts);
+                        contexts.Add(ESnlContext.Integer);
+                        contexts.Add(ESnlContext.String);
+                        op = new BinaryOperator(@"+", ESnlBinaryOperator.Add, contexts);
                         break;
 
                     case '-':
                         contexts.Clear();
-                        contexts.Add(ESnlContext.Device);
-                        op = new BinaryOperator(@"-", ESnlBinaryOperator.Subtraction, contexts);
+                        contexts.Add(ESnlContext.Integer);
+                        op = new BinaryOperator(@"-", ESnlBinaryOperator.Subtract, contexts);
                         break;
 
                     case '*':
                         contexts.Clear();
-                        contexts.Add(ESnlContext.Device);
-                        op = new BinaryOperator(@"*", ESnlBinaryOperator.Multiplication, contexts);
+                        contexts.Add(ESnlContext.Integer);
+                        op = new BinaryOperator(@"*", ESnlBinaryOperator.Multiply, contexts);
                         break;
 
                     case '/':
                         contexts.Clear();
-                        contexts.Add(ESnlContext.Device);
-                        op = new BinaryOperator(@"/", ESnlBinaryOperator.Division, contexts);
+                        contexts.Add(ESnlContext.Integer);
+                        op = new BinaryOperator(@"/", ESnlBinaryOperator.Divide, contexts);
                         break;
 
                     case '%':
                         contexts.Clear();
-                        contexts.Add(ESnlContext.Device);
-                        op = new BinaryOperator(@"%", ESnlBinaryOperator.Modulus, contexts);
+                        contexts.Add(ESnlContext.Integer);
+                        op = new BinaryOperator(@"%", ESnlBinaryOperator.Remainder, contexts);
                         break;
 
                     // The regex check above admits only the characters listed in the cases, so

@@ -718,11 +718,11 @@ namespace Intel.DAL.Common.IState.Snl
                 case ESnlProperyType.Type:
                     return Utils.getProperty(nav, property).AsString;
 
-                case ESnlProperyType.Ascii:
-                    // Ascii decodes the node's whole raw value as text.
+                case ESnlProperyType.String:
+                    // String decodes the node's whole raw value as text.
                     return Standard.BitDataToUnicode( ( BitData )nav.Read() );
 
-                case ESnlProperyType.MapInParent:
+                case ESnlProperyType.Map:
                     IndexList mapInParent = nav.MapIntoParent;
                     // A node with no mapping into its parent gives an empty string rather than
                     // null.

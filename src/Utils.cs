@@ -500,7 +500,7 @@ namespace Intel.DAL.Common.IState.Snl
                     return new SnlStringResult(nav.Description);
 
                 case ("device"):
-                    return getProperty(nav, ESnlProperyType.DEVICE);
+                    return getProperty(nav, ESnlProperyType.Device);
 
                 case ("customid"):
                     return new SnlIntResult(nav.CustomId);
@@ -574,51 +574,51 @@ namespace Intel.DAL.Common.IState.Snl
         {
             switch (property)
             {
-                case ESnlProperyType.DESC:// "description":
+                case ESnlProperyType.Description:// "description":
                     return new SnlStringResult(nav.Description);
 
-                case ESnlProperyType.DEVICE:// "device":
+                case ESnlProperyType.Device:// "device":
                     IStateNav dev = nav.Clone();
                     return new SnlNavResult((dev.MoveUpToFirstDeviceNode() ? dev : null));
 
-                case ESnlProperyType.CUST_ID:// "customid":
+                case ESnlProperyType.CustomId:// "customid":
                     return new SnlIntResult(nav.CustomId);
 
-                case ESnlProperyType.ID:// "id":
+                case ESnlProperyType.Id:// "id":
                     return new SnlStringResult(nav.Id);
 
-                case ESnlProperyType.INST:// "instance":
+                case ESnlProperyType.Instance:// "instance":
                     return new SnlIntResult(nav.Instance);
 
-                case ESnlProperyType.IS_DEV:// "isdevicenode":
+                case ESnlProperyType.IsDeviceNode:// "isdevicenode":
                     return new SnlBoolResult(nav.IsDeviceNode);
 
-                case ESnlProperyType.IS_LEAF:// "isleaf":
+                case ESnlProperyType.IsLeaf:// "isleaf":
                     return new SnlBoolResult(nav.IsLeaf);
 
-                case ESnlProperyType.IS_ROOT:// "isroot":
+                case ESnlProperyType.IsRoot:// "isroot":
                     return new SnlBoolResult(nav.IsRoot);
 
-                case ESnlProperyType.MAP:// "map":
+                case ESnlProperyType.Map:// "map":
                     IndexList il = nav.MapIntoParent;
                     return new SnlStringResult((il == null) ? String.Empty : il.ToString());
 
-                case ESnlProperyType.NAME:// "name":
+                case ESnlProperyType.Name:// "name":
                     return new SnlStringResult(nav.Name);
 
-                case ESnlProperyType.OFF:// "offset":
+                case ESnlProperyType.Offset:// "offset":
                     return new SnlIntResult(nav.OffsetIntoParent);
 
-                case ESnlProperyType.PATH:// "path":
+                case ESnlProperyType.Path:// "path":
                     return new SnlStringResult(nav.Path);
 
-                case ESnlProperyType.SIZE:// "size":
+                case ESnlProperyType.Size:// "size":
                     return new SnlIntResult(nav.Size);
 
-                case ESnlProperyType.TAGS:// "tags":
+                case ESnlProperyType.Tags:// "tags":
                     return new SnlCollStringResult((from tag in nav.GetAllInnateTags() select tag).ToList());
 
-                case ESnlProperyType.VALUE:// "value":
+                case ESnlProperyType.Value:// "value":
                     return new SnlBitDataResult((BitData)nav.Read());
 
                 default:
