@@ -1098,8 +1098,8 @@ namespace Intel.DAL.Common.IState.Snl
                         op = new UnaryOperator(@"~", ESnlUnaryOperator.BitwiseComplement, contexts);
                         break;
 
-                    // Only addition also allows the Value context, while every other arithmetic
-                    // operator is limited to Device.
+                    // Only addition also allows the String context, while every other arithmetic
+                    // operator is limited to Integer.
                     case '+':
                         contexts.Clear();
                         contexts.Add(ESnlContext.Integer);

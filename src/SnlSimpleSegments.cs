@@ -313,22 +313,20 @@ namespace Intel.DAL.Common.IState.Snl
             // is also why Navigation is taken from index 1.
             snlExpr = '.' + snlExpr;  // add an extra '.' so state wide queries work i.e. .{_...}
 
-            int righteously;
-            int i = righteously = snlExpr.Length;
-            int j,progressDone;
-            j = progressDone = 0;
-            int result = snlExpr.Length - 1;
+            int tailStart = snlExpr.Length;
+            int j, parenDepth = 0;
+            int segmentEnd = snlExpr.Length - 1;
             int queryStart = 0;
 
             string argsStr = "";
 
             // Null or empty input becomes "." here and is rejected by this check.
-            if( snlExpr[ result ] == '.' )
+            if( snlExpr[ segmentEnd ] == '.' )
             {
                 throw new Exception( "SNL expression ends with a '.' --that's bad syntax: " + snlExpr );
             }
             // from right to left
-            for( j = result; j >= 0; j-- )
+            for( j = segmentEnd; j >= 0; j-- )
             {
                 switch( snlExpr[ j ] )
                 {
@@ -339,30 +337,30 @@ namespace Intel.DAL.Common.IState.Snl
                         Utils.SkipQuotedStringBackwards( snlExpr, ref j );
                         continue;
 
-                    // progressDone counts nested parentheses. Only the outermost ')' sets
+                    // parenDepth counts nested parentheses. Only the outermost ')' sets
                     // queryStart, the last character inside the argument list.
                     case ')':
-                        if( progressDone == 0 )
+                        if( parenDepth == 0 )
                         {
                             queryStart = j - 1;
                         }
-                        progressDone++;
+                        parenDepth++;
                         continue;
                     case '(':
-                        progressDone--;
-                        // When the outermost '(' is reached, result moves left of it so the
+                        parenDepth--;
+                        // When the outermost '(' is reached, segmentEnd moves left of it so the
                         // segment name excludes its arguments. argsStr holds the text between the
                         // parentheses, e.g. "'0:3'" for "_bits('0:3')".
-                        if( progressDone == 0 )
+                        if( parenDepth == 0 )
                         {
-                            result = j - 1;
+                            segmentEnd = j - 1;
                             int strLen = queryStart - j;
                             argsStr = strLen > 0
                                 ? snlExpr.Substring( j + 1, strLen )
                                 : "";
                             continue;
                         }
-                        else if( progressDone < 0 )
+                        else if( parenDepth < 0 )
                         {
                             throw new Exception( "bad parentheses in SNL expression: " + snlExpr );
                         }
@@ -375,7 +373,7 @@ namespace Intel.DAL.Common.IState.Snl
                 // A segment not starting with '_' is navigation, which ends the query tail.
                 if( snlExpr[ j + 1 ] != '_' ) break;// seg found
 
-                string sub = snlExpr.Substring( j + 1, result - j );
+                string sub = snlExpr.Substring( j + 1, segmentEnd - j );
                 // An '_' word that is not in querySet also ends the scan, so it stays part of
                 // Navigation.
                 if( false == querySet.Contains( sub ) )
@@ -423,7 +421,7 @@ namespace Intel.DAL.Common.IState.Snl
                         // the whole segment, arguments included, is taken. It is prepended to keep
                         // left-to-right order, with no separator between segments, e.g.
                         // "_name('a')_id(2)".
-                        int c = righteously - j;
+                        int c = tailStart - j;
                         if( c <= 0 )
                         {
                             throw new Exception( "string contains bad query --double dots or something" );
@@ -432,15 +430,15 @@ namespace Intel.DAL.Common.IState.Snl
                         break;
                 }// switch the sub query
 
-                // righteously marks the left edge of the consumed tail, so later segments and
-                // Navigation stop before it; result ends the next segment's name there too.
-                righteously = j;
-                result = j - 1;
+                // tailStart marks the left edge of the consumed tail, so later segments and
+                // Navigation stop before it; segmentEnd ends the next segment's name there too.
+                tailStart = j;
+                segmentEnd = j - 1;
 
             } // for( j = r
 
             // Navigation is null, not empty, when nothing precedes the query words.
-            Navigation = righteously > 1 ? snlExpr.Substring( 1, righteously - 1 ) : null;
+            Navigation = tailStart > 1 ? snlExpr.Substring( 1, tailStart - 1 ) : null;
 
         }// AssignSegmentsFromExpression
          /// <summary>
@@ -469,19 +467,16 @@ namespace Intel.DAL.Common.IState.Snl
 
             snlExpr = '.' + snlExpr;  // add an extra '.' so state wide queries work i.e. .{_...}
 
-            int righteously;
-            int i = righteously = snlExpr.Length;
-            int j, progressDone;
-            j = progressDone = 0;
-            int result = snlExpr.Length - 1;
-            int queryStart = 0;
+            int tailStart = snlExpr.Length;
+            int j, parenDepth = 0;
+            int segmentEnd = snlExpr.Length - 1;
 
-            if( snlExpr[ result ] == '.' )
+            if( snlExpr[ segmentEnd ] == '.' )
             {
                 throw new Exception( "SNL expression ends with a '.' --that's bad syntax: " + snlExpr );
             }
             // from right to left
-            for( j = result; j >= 0; j-- )
+            for( j = segmentEnd; j >= 0; j-- )
             {
                 switch( snlExpr[ j ] )
                 {
@@ -491,29 +486,14 @@ namespace Intel.DAL.Common.IState.Snl
                         continue;
 
                     case ')':
-                        if( progressDone == 0 )
-                        {
-                            queryStart = j - 1;
-                        }
-                        progressDone++;
+                        parenDepth++;
                         continue;
 
                     case '(':
-                        progressDone--;
-                        if( progressDone == 0 )
-                        {
-                            result = j - 1;
-                            int strLen = queryStart - j;
-                            // Arguments are scanned only to keep the parentheses balanced; the
-                            // text is not used.
-                            string argsStr = strLen > 0
-                                ? snlExpr.Substring( j + 1, strLen )
-                                : "";
-
-                            //now discards arguments
-                            continue;
-                        }
-                        else if( progressDone < 0 )
+                        parenDepth--;
+                        // Arguments are scanned only to keep the parentheses balanced; the text is
+                        // not used.
+                        if( parenDepth < 0 )
                         {
                             throw new Exception( "bad parentheses in SNL expression: " + snlExpr );
                         }
@@ -529,17 +509,17 @@ namespace Intel.DAL.Common.IState.Snl
 
                 if( snlExpr[ j + 1 ] != '_' ) break;// seg found
 
-                int c = righteously - j;
+                int c = tailStart - j;
                 query = snlExpr.Substring( j + 1, c - 1 );
 
-                righteously = j;
+                tailStart = j;
 
             } // for( j = r
 
             // navigation stays empty when nothing precedes the query segments.
-            if( righteously > 1 )
+            if( tailStart > 1 )
             {
-                navigation = snlExpr.Substring( 1, righteously - 1 );
+                navigation = snlExpr.Substring( 1, tailStart - 1 );
             }
 
         }// SplitSnlStr

@@ -99,20 +99,20 @@ namespace Intel.DAL.Common.IState.Snl
 
         void parseNodeString()
         {
-            // The "node(" form: 5 is the length of "node(", and a quoted name must follow. The
-            // whole wrapper text, prefixed with '_', is kept as the name.
+            // The "node(" form: a quoted name must follow. The whole wrapper text, prefixed with
+            // '_', is kept as the name.
             if( nodeStr.StartsWith( "node(" ) )
             {
-                int tmp = 5;
-                Utils.SkipQuotedString( nodeStr, ref tmp );
-                tmp++;
+                int index = "node(".Length;
+                Utils.SkipQuotedString( nodeStr, ref index );
+                index++;
                 // The quoted name must be followed directly by ')'.
-                if( nodeStr[tmp] != ')' )
+                if( nodeStr[index] != ')' )
                     throw new Exception( "Expected a closing ')' for _node wrapper" );
-                tmp++;//skip the ")" 
+                index++;//skip the ")" 
 
-                name = "_" + nodeStr.Substring( 0, tmp );
-                offset = offset + tmp;
+                name = "_" + nodeStr.Substring( 0, index );
+                offset = offset + index;
             }
             else
             {
@@ -538,17 +538,17 @@ namespace Intel.DAL.Common.IState.Snl
             if( m.Success )
             {
                 expr.offset += m.Length;
-                int tmp = Utils.parseIntegerValue( expr );
+                int start = Utils.parseIntegerValue( expr );
                 if( up == null )
                 {
                     up = new SnlUpOptions();
                 }
-                up.start = tmp;
+                up.start = start;
                 if( down == null )
                 {
                     down = new SnlDownOptions();
                 }
-                down.start = tmp;
+                down.start = start;
             }
             return m.Success;
         }
