@@ -166,10 +166,10 @@ namespace Intel.DAL.Common.IState.Snl
         /// </summary>
         public void Slice( IndexList slice )
         {
-            IndexList j;           
-            if( TryMakeIndexList( out j ) )
+            IndexList addressed;           
+            if( TryMakeIndexList( out addressed ) )
             {
-                AddressString = j.Slice( slice ).ToString();
+                AddressString = addressed.Slice( slice ).ToString();
                 
                 // force the string version
                 Size = null;
