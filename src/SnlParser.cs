@@ -56,7 +56,7 @@ namespace Intel.DAL.Common.IState.Snl
             // With nothing left after navigation, the result is one node or the whole collection,
             // depending on whether any step widened it.
             if (expr.EOS)
-                return (ECollectionContext.Singleton == collContext) ? (ISnlResult)new SnlNavResult(SWO[0]) : (ISnlResult)new SnlCollNavResult(SWO);
+                return (ECollectionContext.Singleton == collContext) ? new SnlNavResult(SWO[0]) : new SnlCollNavResult(SWO);
             // Any remaining text is read as a property to fetch from the selected nodes.
             return parseProperty(SWO, expr.str, collContext);
         }
