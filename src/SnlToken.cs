@@ -1,7 +1,6 @@
 using System;
 using System.Collections.Generic;
 using System.Text;
-using System.Text.RegularExpressions;
 using Intel.DAL.Common.BinaryUtilities;
 
 namespace Intel.DAL.Common.IState.Snl
@@ -579,9 +578,9 @@ namespace Intel.DAL.Common.IState.Snl
     {
         public override Nullable<bool> GetBoolValue( IStateNav nav )
         {
-            // Text that starts with "false", in any case, gives false; every other string gives
-            // true.
-            return !Regex.IsMatch( strVal ?? string.Empty, "^false\\b", RegexOptions.IgnoreCase );
+            // The string result's test: text that starts with "false", in any case, gives false;
+            // every other string gives true.
+            return new SnlStringResult( strVal ).AsBool;
         }
         public override BitData GetIntValue( IStateNav nav )
         {
@@ -623,7 +622,7 @@ namespace Intel.DAL.Common.IState.Snl
             // assigned to the out parameter.
             nav.TryGetTagValue( strVal, out tagVal );
             // The same test as StringOperand, so a missing tag (null) gives true.
-            return !Regex.IsMatch( tagVal ?? string.Empty, "^false\\b", RegexOptions.IgnoreCase );
+            return new SnlStringResult( tagVal ).AsBool;
         }
         public override BitData GetIntValue( IStateNav nav )
         {
